@@ -6,7 +6,8 @@ namespace JapanSoraImgDownloader
         {
             HDFE,
             Typhoon2048,
-            SONOTA
+            SONOTA,
+            emumEnd = SONOTA
         };
         public static string GetImgBlockString(emumImgBlock aImgBlock)
         {

@@ -89,7 +89,7 @@ namespace JapanSoraScreenSaver
 
                 // FromFile keeps the file open until the Image is disposed, so it is disposed
                 // right after drawing.
-                Image img = Image.FromFile(strFullpath);
+                Image img = Image.FromFile(strFullpath.Replace('\\', System.IO.Path.DirectorySeparatorChar));
 
                 int x;
                 int y;

@@ -71,7 +71,7 @@ namespace JapanSoraScreenSaver
                     {
                         foreach (string fFilePath in Directory.EnumerateFiles(strHddTopPath + strMonth, "*.jpg", SearchOption.AllDirectories))
                         {
-                            String strRelativePath = fFilePath.Substring(strHddTopPath.Length);
+                            String strRelativePath = fFilePath.Substring(strHddTopPath.Length).Replace("/", "\\");
                             FileInfo fi = new FileInfo(fFilePath);
 
                             // Files no larger than MinimamImgSize are left out completely.
