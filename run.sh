@@ -4,10 +4,15 @@
 set -e
 top=$(cd "$(dirname "$0")" && pwd)
 bin=bin/Debug/net48
-export LANG=ja_JP.UTF-8 MONO_IOMAP=all TZDIR="$top/stubs/tz" MONO_BROWSER_ENGINE=webkit
-export MONO_PATH="$top/stubs/mono-webkit/$bin" LD_LIBRARY_PATH="$top/stubs/user32${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 port=${JAPANSORA_PORT:-8765}
-export http_proxy=http://127.0.0.1:$port
+
+# The settings that let the programs run unchanged under Mono, the outside sites reached
+# through the stand-in server (README).
+settings() {
+    export LANG=ja_JP.UTF-8 MONO_IOMAP=all TZDIR="$top/stubs/tz" MONO_BROWSER_ENGINE=webkit
+    export MONO_PATH="$top/stubs/mono-webkit/$bin" LD_LIBRARY_PATH="$top/stubs/user32${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
+    export http_proxy=http://127.0.0.1:$port
+}
 
 build() {
     dotnet build "$top/JapanSora.sln" -nologo -v q
@@ -42,19 +47,23 @@ test)
     port=${JAPANSORA_TEST_PORT:-8766}
     tmp=$(mktemp -d)
     trap 'kill $(jobs -p) 2>/dev/null; rm -rf "$tmp"' EXIT
-    export HOME="$tmp/home" JAPANSORA_STUB_ROOT="$tmp/www" http_proxy=http://127.0.0.1:$port
+    settings
+    export HOME="$tmp/home" JAPANSORA_STUB_ROOT="$tmp/www"
     mkdir -p "$HOME" && cp -r "$top/stubs/server/www" "$tmp/www"
     serve "$tmp/www"
     display
-    mono "$pkgs/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" "$top/tests/$bin/JapanSora.Tests.dll" -parallel none ;;
+    mono "$pkgs/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" "$top/tests/$bin/JapanSora.Tests.dll" -parallel none -noappdomain ;;
 downloader)
+    settings
     serve "$top/stubs/server/www"
     exec mono "$top/001_JapanSoraImgDownloader/$bin/JapanSoraImgDownloader.exe" ;;
 saver)
     shift
+    settings
     serve "$top/stubs/server/www"
     exec mono "$top/002_JapanSoraScreenSaver/$bin/JapanSoraScreenSaver.exe" "$@" ;;
 preview)
+    settings
     serve "$top/stubs/server/www"
     exec mono "$top/stubs/preview/PreviewHost.exe" "$top/002_JapanSoraScreenSaver/$bin/JapanSoraScreenSaver.exe" ;;
 *)
