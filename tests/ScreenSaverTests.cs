@@ -77,6 +77,33 @@ namespace JapanSora.Tests
             Assert.Equal("", JCalc.getRegJapanSora(strRun));
         }
 
+        // S1: with no downloader run before, a message box; once it is answered the program ends.
+        [Fact]
+        public void Start_BeforeTheDownloaderEverRan_ShowsAMessage_AndEnds()
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + typeof(SaverForm).Assembly.Location + "\" /t") { UseShellExecute = false };
+            start.EnvironmentVariables["HOME"] = Path.Combine(Path.GetTempPath(), "JapanSoraHome" + Guid.NewGuid().ToString("N"));
+            using (Process saver = Process.Start(start))
+            {
+                try
+                {
+                    Assert.False(saver.WaitForExit(5000));
+                    // The box opens in the middle of the screen; with no window manager keys go to the window under the pointer.
+                    Rectangle screen = Screen.PrimaryScreen.Bounds;
+                    Process.Start("xdotool", "mousemove " + (screen.Width / 2) + " " + (screen.Height / 2) + " sleep 0.3 key Return").WaitForExit();
+                    Assert.True(saver.WaitForExit(10000));
+                    Assert.Equal(0, saver.ExitCode);
+                }
+                finally
+                {
+                    if (!saver.HasExited)
+                    {
+                        saver.Kill();
+                    }
+                }
+            }
+        }
+
         [Fact]
         public void RunDownloader_StartsNothing_WhenTheDownloaderRanInTheLastMinute()
         {
