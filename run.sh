@@ -54,18 +54,18 @@ test)
     display
     mono "$pkgs/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" "$top/tests/$bin/JapanSora.Tests.dll" -parallel none -noappdomain ;;
 downloader)
-    build > /dev/null
+    build
     settings
     serve "$top/stubs/server/www"
     exec mono "$top/001_JapanSoraImgDownloader/$bin/JapanSoraImgDownloader.exe" ;;
 saver)
     shift
-    build > /dev/null
+    build
     settings
     serve "$top/stubs/server/www"
     exec mono "$top/002_JapanSoraScreenSaver/$bin/JapanSoraScreenSaver.exe" "$@" ;;
 preview)
-    build > /dev/null
+    build
     settings
     serve "$top/stubs/server/www"
     exec mono "$top/stubs/preview/PreviewHost.exe" "$top/002_JapanSoraScreenSaver/$bin/JapanSoraScreenSaver.exe" ;;

@@ -50,7 +50,6 @@ namespace JapanSora.Tests
         [Fact]
         public void Start_RecordsThePath_AndShowsTheVersionRefusal()
         {
-            TestEnv.NewDownloaderFolder();
             Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(JCalc.JapanSoraRegKey, false);
             JapanDownloader frm = new JapanDownloader();
             frm.Show();
