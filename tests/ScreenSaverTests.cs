@@ -59,15 +59,19 @@ namespace JapanSora.Tests
             {
                 strFlag = JCalc.getRegJapanSora(strRun);
                 downloaders = TestEnv.ProcessesOf(strExe);
+                // The downloader's window opens over the saver's: it ends first, and the saver repaints what it covered.
+                downloaders.ForEach(p => { p.Kill(); p.WaitForExit(); });
+                TestEnv.PumpUntil(() => false, 1);
                 SaverForm frm = opened.OfType<SaverForm>().Single();
                 size = frm.ClientSize;
-                using (Bitmap bmp = new Bitmap(size.Width, size.Height))
+                // Read from the screen, as shown through the double buffer; the first pass draws the big picture at its own size.
+                using (Bitmap bmp = new Bitmap(1, 1))
+                using (Graphics g = Graphics.FromImage(bmp))
                 {
-                    frm.DrawToBitmap(bmp, new Rectangle(Point.Empty, size));
-                    pixel = bmp.GetPixel(10, 10);
+                    g.CopyFromScreen(frm.PointToScreen(new Point(size.Width / 2, size.Height / 2)), Point.Empty, bmp.Size);
+                    pixel = bmp.GetPixel(0, 0);
                 }
             });
-            downloaders.ForEach(p => p.Kill());
 
             Assert.Equal(strRun, strFlag);
             Assert.NotNull(JCalc.getRegScreenSaverStartDateTime());

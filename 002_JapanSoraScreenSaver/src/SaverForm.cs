@@ -134,6 +134,8 @@ namespace JapanSoraScreenSaver
                     }
                 }
 
+                // Mono の libgdiplus はダブルバッファ上で画面より大きい画像を何も描かないため、描画範囲でクリップする（Windows では元からクリップ済み）
+                e.Graphics.SetClip(e.ClipRectangle);
                 e.Graphics.DrawImage(img, x, y, w, h);
 
                 img.Dispose();
