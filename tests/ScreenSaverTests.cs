@@ -33,6 +33,17 @@ namespace JapanSora.Tests
             return strDir;
         }
 
+        /// <summary>The middle of the window as the screen shows it, through the double buffer; the first pass draws the big picture at its own size.</summary>
+        private static Color MiddlePixel(Form frm)
+        {
+            using (Bitmap bmp = new Bitmap(1, 1))
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                g.CopyFromScreen(frm.PointToScreen(new Point(frm.ClientSize.Width / 2, frm.ClientSize.Height / 2)), Point.Empty, bmp.Size);
+                return bmp.GetPixel(0, 0);
+            }
+        }
+
         private static T Find<T>(Form frm, string strName) where T : Control => (T)frm.Controls.Find(strName, true).Single();
 
         /// <summary>A copy of the downloader in the downloader folder, recorded as the one to start.</summary>
@@ -64,13 +75,7 @@ namespace JapanSora.Tests
                 TestEnv.PumpUntil(() => false, 1);
                 SaverForm frm = opened.OfType<SaverForm>().Single();
                 size = frm.ClientSize;
-                // Read from the screen, as shown through the double buffer; the first pass draws the big picture at its own size.
-                using (Bitmap bmp = new Bitmap(1, 1))
-                using (Graphics g = Graphics.FromImage(bmp))
-                {
-                    g.CopyFromScreen(frm.PointToScreen(new Point(size.Width / 2, size.Height / 2)), Point.Empty, bmp.Size);
-                    pixel = bmp.GetPixel(0, 0);
-                }
+                pixel = MiddlePixel(frm);
             });
 
             Assert.Equal(strRun, strFlag);
@@ -180,7 +185,7 @@ namespace JapanSora.Tests
             Assert.False(boolInTaskbar);
         }
 
-        // S3: /s, no switch or an unknown one: a full-screen window per screen; closing clears the run flag.
+        // S3: /s, no switch or an unknown one: a full-screen window per screen, showing a picture; closing clears the run flag.
         [Fact]
         public void SaverMode_CoversEachScreen_AndClosingClearsTheRunFlag()
         {
@@ -189,12 +194,15 @@ namespace JapanSora.Tests
             {
                 List<Rectangle> bounds = null;
                 string strFlag = null;
+                Color pixel = Color.Black;
                 TestEnv.RunLoop(() => Main(args), opened =>
                 {
                     bounds = opened.OfType<SaverForm>().Select(f => f.Bounds).ToList();
                     strFlag = JCalc.getRegJapanSora(strRun);
+                    pixel = MiddlePixel(opened.OfType<SaverForm>().First());
                 });
                 Assert.Equal(Screen.AllScreens.Select(s => s.Bounds).OrderBy(r => r.X), bounds.OrderBy(r => r.X));
+                Assert.NotEqual(Color.Black.ToArgb(), pixel.ToArgb());
                 Assert.Equal(strRun, strFlag);
                 Assert.Equal("", JCalc.getRegJapanSora(strRun));
             }

@@ -34,12 +34,12 @@ namespace JapanSora.Tests
             return strDir;
         }
 
-        /// <summary>A JPEG of noise: 800x600 and over 25,000 bytes when big, a few hundred bytes when not.</summary>
+        /// <summary>A JPEG of noise: 1200x900 (more than the test screen) and over 25,000 bytes when big, a few hundred bytes when not.</summary>
         public static void Jpeg(string strPath, bool boolBig)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(strPath));
             Random rnd = new Random(strPath.GetHashCode());
-            int w = boolBig ? 800 : 8;
+            int w = boolBig ? 1200 : 8;
             using (Bitmap bmp = new Bitmap(w, w * 3 / 4))
             {
                 for (int y = 0; y < bmp.Height; y++)

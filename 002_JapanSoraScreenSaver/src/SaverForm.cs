@@ -134,9 +134,11 @@ namespace JapanSoraScreenSaver
                     }
                 }
 
-                // Mono の libgdiplus はダブルバッファ上で画面より大きい画像を何も描かないため、描画範囲でクリップする（Windows では元からクリップ済み）
-                e.Graphics.SetClip(e.ClipRectangle);
-                e.Graphics.DrawImage(img, x, y, w, h);
+                // Mono の libgdiplus はダブルバッファ全体を覆う 24 ビット画像（JPEG）を何も描かないため、32 ビットの複製を描く（Windows でも同じ絵になる）
+                using (Image imgArgb = new Bitmap(img))
+                {
+                    e.Graphics.DrawImage(imgArgb, x, y, w, h);
+                }
 
                 img.Dispose();
             } // ～Draw ()
