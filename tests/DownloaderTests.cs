@@ -103,7 +103,8 @@ namespace JapanSora.Tests
             Assert.Equal(JPS_Static.strDownloadURL, strDownload);
         }
 
-        // D3, D4: every day back to the first day, HDFE's past days through their listing pages.
+        // D3, D4: every day back to the first day, the two archives taking turns, HDFE's past days through their
+        // listing pages; only a day whose pictures were all saved is finished and skipped, another is listed again.
         [Fact]
         public void ArchiveDownload_FetchesEveryDay_DropsSmallPictures_AndSkipsFinishedDays()
         {
@@ -127,21 +128,25 @@ namespace JapanSora.Tests
                 }
                 Assert.False(File.Exists(TestEnv.LocalKochi(strDir, TestEnv.JstDay(-2), 1)));
                 Assert.False(File.Exists(TestEnv.LocalTyphoon(strDir, TestEnv.JstDay(-2), 1)));
-                foreach (string strSet in new[] { "HDFE", "2048x2048" })
-                {
-                    string strList = File.ReadAllText(Path.Combine(strDir, strSet, "DownloadOKDay_LIST.txt"));
-                    Assert.Contains(Day(-3), strList);
-                    Assert.Contains(Day(-2), strList);
-                    Assert.DoesNotContain(Day(-1), strList);
-                    Assert.DoesNotContain(Day(0), strList);
-                }
+                // HDFE has fewer pictures to try, so with the turns taken it finishes first (the log puts the newest line on top).
+                int intHdfe = frm.textBox1.Text.IndexOf("高知HDFE読み込み完了");
+                int intTyphoon = frm.textBox1.Text.IndexOf("デジタル台風2048読み込み完了");
+                Assert.True(0 <= intTyphoon && intTyphoon < intHdfe, frm.textBox1.Text);
+                string strList = File.ReadAllText(Path.Combine(strDir, "HDFE", "DownloadOKDay_LIST.txt"));
+                Assert.Contains(Day(-3), strList);
+                Assert.DoesNotContain(Day(-2), strList);
+                Assert.DoesNotContain(Day(-1), strList);
+                Assert.DoesNotContain(Day(0), strList);
+                // Typhoon's hours other than 00 are not served, so none of its days is finished.
+                Assert.False(File.Exists(Path.Combine(strDir, "2048x2048", "DownloadOKDay_LIST.txt")));
 
                 bool boolNoNet;
                 cImgDlABlock kochi = new cImgDlABlock(JPS_Static.emumImgBlock.HDFE, Day(-3), Day(0), frm);
-                Assert.Equal(0, kochi.get1DayListKochi(Day(-2), out boolNoNet));
+                Assert.Equal(0, kochi.get1DayListKochi(Day(-3), out boolNoNet));
                 Assert.True(boolNoNet);
+                Assert.Equal(1, kochi.get1DayListKochi(Day(-2), out boolNoNet));
                 cImgDlABlock typhoon = new cImgDlABlock(JPS_Static.emumImgBlock.Typhoon2048, Day(-3), Day(0), frm);
-                Assert.Equal(0, typhoon.get1DayListTyphoon(Day(-2), JPS_Static.Path_Typhoon_2048));
+                Assert.Equal(23, typhoon.get1DayListTyphoon(Day(-3), JPS_Static.Path_Typhoon_2048));
             });
         }
 

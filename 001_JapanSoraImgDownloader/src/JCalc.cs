@@ -297,6 +297,7 @@ namespace JapanSoraImgDownloader
             string strValue = (string)hkJapanSora.GetValue(aKey);
             if ((strValue != null) && (boolOverWrite == false))
             {
+                hkJapanSora.Close();
                 return;
             }
 

@@ -22,7 +22,7 @@ namespace JapanSoraImgDownloader
             if ("" != strNgImgList)
             {
                 string strToday = JCalc.GetJSTTimeNow().ToShortDateString();
-                if ((strNgImgList.Contains(strToday)) && (strNgImgList.Contains(imgURL)))
+                if (strNgImgList.Contains(strToday + "," + imgURL))
                 {
                     return false;
                 }

@@ -25,6 +25,7 @@ namespace JapanSoraImgDownloader
         private SortedList<string, string> OkDayList = new SortedList<string, string>(new DescComparer<string>());
         private const string strDownloadOkListFileName = @"DownloadOKDay_LIST.txt"; //取得OKの日付を保管
         string strNgImgList = "";
+        private List<string> aDayImgPathList = new List<string>();//当日の取得を試した画像の保存先
 
         JPSCalc aJPSCalc = new JPSCalc();
 
@@ -232,16 +233,18 @@ namespace JapanSoraImgDownloader
                 case DL_Mode.aImg:
                     //複数日で1-->0になることがある
                     int remainCnt = timer1_OneImgDownload(mainForm,ImgDownloadTopObj);
-                    if (0 == remainCnt)
+                    // The last download of the day must have ended before its result is checked.
+                    if ((0 == remainCnt) && (null == ImgDownloadTopObj.OneJpgDLobj.downloadClient))
                     {
                         DownloadMode = DL_Mode.aDay;
                         // dtProcDate has already moved one day back, so this day is the one whose
                         // images just ran out. Today and yesterday are never recorded, because new
-                        // pictures may still arrive for them.
+                        // pictures may still arrive for them, and neither is a day with a picture
+                        // that was not saved, so that it is tried again.
                         DateTime dtProcDateNext = dtProcDate.AddDays(1);
-                        //次データが同一日付か、似た日付だったらリストへ無条件INSERTしてしまう。
+                        //全画像を保存できた日だけリストへINSERTする。
                         string strDay = dtProcDateNext.ToShortDateString();
-                        if (!JCalc.IsToday(strDay, 0) && !JCalc.IsYesterday(strDay, 0))
+                        if (!JCalc.IsToday(strDay, 0) && !JCalc.IsYesterday(strDay, 0) && aDayImgPathList.TrueForAll(System.IO.File.Exists))
                         {
                             // Add throws if the day is already listed. That duplicate is ignored,
                             // and the list file is rewritten only when a new day was added.
@@ -255,6 +258,7 @@ namespace JapanSoraImgDownloader
                                 //キー重複エラー
                             }
                         }
+                        aDayImgPathList.Clear();
                     }
                     mainForm.timer1.Interval = mainForm.intTimerNetImgDownload;
                     break;
@@ -530,6 +534,7 @@ namespace JapanSoraImgDownloader
                     // Only one entry is taken per tick, and it is removed whether or not it
                     // downloaded. The loop exits at once, so removing from the dictionary does not
                     // break the enumeration.
+                    aDayImgPathList.Add(joSo.Value);
                     aDayImgDic.Remove(joSo.Key);
                     break;//基本的に1件しか取らない
                 }

@@ -101,15 +101,15 @@ namespace JapanSoraImgDownloader
                 }
 
                 // The index goes up only after a block ran, and wraps from emumEnd back to
-                // Typhoon2048. When both blocks are finished nothing runs, and false stops the
-                // caller's loop.
+                // HDFE, or to Typhoon2048 once HDFE is finished. When both blocks are finished
+                // nothing runs, and false stops the caller's loop.
                 if (boolRunedProc)
                 {
                     //平時のDLではコントロール移動
                     intDownloadImgBlock++;
                     if (intDownloadImgBlock >= (int)JPS_Static.emumImgBlock.emumEnd)
                     {
-                        intDownloadImgBlock = (int)JPS_Static.emumImgBlock.Typhoon2048;
+                        intDownloadImgBlock = boolEndOfKouchi_HDFE ? (int)JPS_Static.emumImgBlock.Typhoon2048 : (int)JPS_Static.emumImgBlock.HDFE;
                     }
                 }
                 else
