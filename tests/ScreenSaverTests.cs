@@ -150,6 +150,25 @@ namespace JapanSora.Tests
             frm.Dispose();
         }
 
+        // S5: a picture that cannot be read (broken, or gone since the list was made) is skipped, and the next one shows.
+        [Fact]
+        public void Draw_SkipsAPictureThatCannotBeRead()
+        {
+            string strDir = TestEnv.NewDownloaderFolder();
+            TestEnv.Jpeg(TestEnv.LocalTyphoon(strDir, TestEnv.JstDay(0), 1), true);
+            File.WriteAllBytes(TestEnv.LocalTyphoon(strDir, TestEnv.JstDay(0), 0), new byte[30000]);
+            SaverForm frm = new SaverForm(600, 400);
+            using (Bitmap bmp = new Bitmap(600, 400))
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                PaintEventArgs e = new PaintEventArgs(g, new Rectangle(0, 0, 600, 400));
+                frm.myOneDisplayProc.Draw(e, frm);
+                frm.myOneDisplayProc.Draw(e, frm);
+                Assert.NotEqual(0, bmp.GetPixel(300, 200).ToArgb());
+            }
+            frm.Dispose();
+        }
+
         // S2: /c, -c and /c:hwnd open the colour dialog; OK stores, Cancel does not.
         [Fact]
         public void ConfigDialog_OkStoresTheColour_CancelStoresNothing()

@@ -44,6 +44,7 @@ namespace JapanSoraScreenSaver
             // A missing value reads as "Aqua". A stored value matching none of the three names
             // leaves every radio button unselected.
             String strColor = (String)rk.GetValue("color", "Aqua"); // Aqua
+            rk.Close();
 
             if (strColor.Equals("Aqua") == true)
             {
@@ -77,6 +78,7 @@ namespace JapanSoraScreenSaver
             {
                 rk.SetValue("color", "Purple");
             }
+            rk.Close();
 
             this.Close(); // OKで終了させます。
         }

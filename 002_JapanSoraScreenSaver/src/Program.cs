@@ -26,7 +26,8 @@ namespace JapanSoraScreenSaver {
             Process[] ps = Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName);
 
             // 同じ名前のプロセスが2個以上あるならスクリーンセーバー起動中！
-            if (1 < ps.Length)
+            // ただし設定画面（/c）はプレビュー起動中にも開く
+            if ((1 < ps.Length) && !Array.Exists(cmdArgs, s => s.ToLower().Replace("-", "/").Contains("/c")))
             {
                 return;
             }

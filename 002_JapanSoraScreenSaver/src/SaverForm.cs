@@ -89,7 +89,16 @@ namespace JapanSoraScreenSaver
 
                 // FromFile keeps the file open until the Image is disposed, so it is disposed
                 // right after drawing.
-                Image img = Image.FromFile(strFullpath.Replace('\\', System.IO.Path.DirectorySeparatorChar));
+                Image img;
+                try
+                {
+                    img = Image.FromFile(strFullpath.Replace('\\', System.IO.Path.DirectorySeparatorChar));
+                }
+                catch (Exception)
+                {
+                    // 壊れた画像・消された画像は描かない
+                    return;
+                }
 
                 int x;
                 int y;
@@ -398,6 +407,7 @@ namespace JapanSoraScreenSaver
             // 設定取得
             RegistryKey rk = Registry.CurrentUser.CreateSubKey(JapanSoraImgDownloader.JCalc.JapanSoraRegKey);
             String strColor = (String)rk.GetValue("color", "Aqua"); // Aqua
+            rk.Close();
 
             // An unknown or missing value keeps the Aqua default from the field initializer.
             if (strColor.Equals("Aqua") == true)
