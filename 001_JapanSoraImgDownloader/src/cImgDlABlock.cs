@@ -275,8 +275,8 @@ namespace JapanSoraImgDownloader
         /// <returns>未取得にかかわらず、辞書にはいった対象物の件数</returns>
         public int get1DayListKochi(string strDay, out bool NoNet)
         {
-            int aga = 0;
-            int naNagatumare = 0;
+            int intQueuedCnt = 0;
+            int intSavedCnt = 0;
             NoNet = false;
             if (OkDayList.ContainsKey(strDay))
             {
@@ -285,7 +285,7 @@ namespace JapanSoraImgDownloader
             }
 
             //過去日は1タイプのみ
-            string url3 = strNetURL + strDay;
+            string url = strNetURL + strDay;
 
             string strHddYearPath = strHddPath + strDay + @"/";
             if (!System.IO.Directory.Exists(strHddYearPath))
@@ -293,7 +293,7 @@ namespace JapanSoraImgDownloader
                 System.IO.Directory.CreateDirectory(strHddYearPath);
             }
             NonDispBrowser NonDispBrowserObj = new NonDispBrowser();
-            NonDispBrowserObj.NavigateAndWait(url3);
+            NonDispBrowserObj.NavigateAndWait(url);
 
             var HtmlDocumentObj = NonDispBrowserObj.Document;
 
@@ -316,17 +316,17 @@ namespace JapanSoraImgDownloader
                         if (false == System.IO.File.Exists(strHddYearPath + text))
                         {
                             aDayImgDic.Add(link, strHddYearPath + text);
-                            aga++;
+                            intQueuedCnt++;
                         }
                         else
                         {
-                            naNagatumare++;
+                            intSavedCnt++;
                         }
                     }
                 }
             }
             // te-buru tyekkuhasyori  ...取得できた時以外には取得済み入りしないこと
-            if ((10 < naNagatumare) && (0 == aga))
+            if ((10 < intSavedCnt) && (0 == intQueuedCnt))
             {
                 if (!JCalc.IsToday(strDay, 0))
                 {
@@ -339,7 +339,7 @@ namespace JapanSoraImgDownloader
                     }
                 }
             }
-            return aga;
+            return intQueuedCnt;
         }//get1DayListKochi
 
         /// <summary>
@@ -366,8 +366,8 @@ namespace JapanSoraImgDownloader
         /// </summary>
         public int getTodayListKochi(string strDay)
         {
-            int aga = 0;
-            int naNagatumare = 0;
+            int intQueuedCnt = 0;
+            int intSavedCnt = 0;
             if (OkDayList.ContainsKey(strDay))
             {
                 return 0;
@@ -383,54 +383,54 @@ namespace JapanSoraImgDownloader
             string strMonth = strDay.Substring(5, 2);
             string strDayOfMonth = strDay.Substring(8, 2);
 
-            string MidAndLeafNoun = strDay.Substring(0, 4) +
+            string strNameDate = strDay.Substring(0, 4) +
                                     strDay.Substring(5, 2) +
-                                    strDay.Substring(8, 2) ?? "";
-            DateTime BJTdatetimeNow = JCalc.GetJSTTimeNow();
+                                    strDay.Substring(8, 2);
+            DateTime JSTdatetimeNow = JCalc.GetJSTTimeNow();
 
-            int SourceNum;//初回だけ逆順で1日分取得。夜間対応。非対応は最初だけ残ってしまう
+            int intLastHour;//初回だけ逆順で1日分取得。夜間対応。非対応は最初だけ残ってしまう
             if (JCalc.IsToday(strDay, 0))
             {
                 // Before the Maiji29 minute, the previous hour's picture may not be there yet, so
                 // the search starts two hours back instead of one.
-                if (BJTdatetimeNow.Minute < JPS_Static.Maiji29)
+                if (JSTdatetimeNow.Minute < JPS_Static.Maiji29)
                 {
-                    SourceNum = BJTdatetimeNow.Hour - 2;
+                    intLastHour = JSTdatetimeNow.Hour - 2;
                 }
                 else
                 {
-                    SourceNum = BJTdatetimeNow.Hour - 1;
+                    intLastHour = JSTdatetimeNow.Hour - 1;
                 }
             }
-            else if(JCalc.IsYesterday(strDay, 0) && ((BJTdatetimeNow.Hour == 0) && (BJTdatetimeNow.Minute < JPS_Static.Maiji29)))
+            else if(JCalc.IsYesterday(strDay, 0) && ((JSTdatetimeNow.Hour == 0) && (JSTdatetimeNow.Minute < JPS_Static.Maiji29)))
             {
-                SourceNum = 22;
+                intLastHour = 22;
             }
             else
             {
-                SourceNum = 23;
+                intLastHour = 23;
             }
             // Hours are queued from latest to earliest. The dictionary keeps them in descending
             // key order.
-            for (int i = SourceNum; 0 <= i; i--)
+            for (int i = intLastHour; 0 <= i; i--)
             {
                 Application.DoEvents();
-                string SourceTime = i.ToString("00");
+                string strSourceHour = i.ToString("00");
 
-                string FileNameLeaf = string.Format("hf.{0}{1}.jpg", MidAndLeafNoun, SourceTime);
+                string FileNameLeaf = string.Format("hf.{0}{1}.jpg", strNameDate, strSourceHour);
                 string url = string.Format(@"http://weather.is.kochi-u.ac.jp/sat/hdfe/{0}/{1}/{2}/{3}", strYear, strMonth, strDayOfMonth, FileNameLeaf);
                 if (false == System.IO.File.Exists(aPath + FileNameLeaf))
                 {
                     aDayImgDic.Add(url, aPath + FileNameLeaf);
-                    aga++;
+                    intQueuedCnt++;
                 }
                 else
                 {
-                    naNagatumare++;
+                    intSavedCnt++;
                 }
             }
             // te-buru tyekkuhasyori  ...取得できた時以外には取得済み入りしないこと
-            if ((10 < naNagatumare) && (0 == aga))
+            if ((10 < intSavedCnt) && (0 == intQueuedCnt))
             {
                 if (!JCalc.IsToday(strDay, 0))
                 {
@@ -441,7 +441,7 @@ namespace JapanSoraImgDownloader
                     }
                 }
             }
-            return aga;
+            return intQueuedCnt;
         }//getTodayListKochi
 
         /// <summary>
@@ -449,8 +449,8 @@ namespace JapanSoraImgDownloader
         /// </summary>
         public int get1DayListTyphoon(string strDay, string strSize)
         {
-            int aga = 0;
-            int naNagatumare = 0;
+            int intQueuedCnt = 0;
+            int intSavedCnt = 0;
             if (OkDayList.ContainsKey(strDay))
             {
                 return 0;
@@ -463,55 +463,55 @@ namespace JapanSoraImgDownloader
                 System.IO.Directory.CreateDirectory(strHddYearPath);
             }
             string strYear = strDay.Substring(0, 4);
-            string MidAndLeafNoun = strDay.Substring(2, 2) +
+            string strNameDate = strDay.Substring(2, 2) +
                                     strDay.Substring(5, 2) +
-                                    strDay.Substring(8, 2) ?? "";
+                                    strDay.Substring(8, 2);
 
-            DateTime BJTdatetimeNow = JCalc.GetJSTTimeNow();
+            DateTime JSTdatetimeNow = JCalc.GetJSTTimeNow();
 
-            int SourceNum;//初回だけ逆順で1日分取得。夜間対応。非対応は最初だけ残ってしまう
+            int intLastHour;//初回だけ逆順で1日分取得。夜間対応。非対応は最初だけ残ってしまう
             if (JCalc.IsToday(strDay, 0))
             {
                 // For today, the last hour tried is shifted back by the typhoon hour offset. For
                 // yesterday, it is moved forward and capped at 23, so the late hours are picked up
                 // after midnight.
-                SourceNum = BJTdatetimeNow.Hour - JPS_Static.intDiffHour_Typhoon + 1;
+                intLastHour = JSTdatetimeNow.Hour - JPS_Static.intDiffHour_Typhoon + 1;
             }
             else if (JCalc.IsYesterday(strDay, 0))
             {
-                SourceNum = BJTdatetimeNow.Hour + JPS_Static.intDiffHour_Typhoon + 3;
-                SourceNum = Math.Min(SourceNum, 23);
+                intLastHour = JSTdatetimeNow.Hour + JPS_Static.intDiffHour_Typhoon + 3;
+                intLastHour = Math.Min(intLastHour, 23);
             }
             else
             {
-                SourceNum = 23;
+                intLastHour = 23;
             }
-            for (int i = SourceNum; 0 <= i; i--)
+            for (int i = intLastHour; 0 <= i; i--)
             {
                 Application.DoEvents();
                 string strSourceHour = i.ToString("00");
 
                 //名前が違うが、バツは開始標の略称、自分が開始する時刻を書いている
                 //同一のHMW8+日付+時刻を2パターン用意しているが、大きさが違うだけ
-                string FileNameLeaf = string.Format(@"HMW8" + MidAndLeafNoun + strSourceHour + ".globe.1.jpg");
-                string url = string.Format(@"http://agora.ex.nii.ac.jp/digital-typhoon/globe/color/" + strYear + @"/" + strSize + @"/" + FileNameLeaf);
+                string FileNameLeaf = @"HMW8" + strNameDate + strSourceHour + ".globe.1.jpg";
+                string url = @"http://agora.ex.nii.ac.jp/digital-typhoon/globe/color/" + strYear + @"/" + strSize + @"/" + FileNameLeaf;
                 if (false == System.IO.File.Exists(strHddYearPath + FileNameLeaf))
                 {
                     aDayImgDic.Add(url, strHddYearPath + FileNameLeaf);
-                    aga++;
+                    intQueuedCnt++;
                 }
                 else
                 {
-                    naNagatumare++;
+                    intSavedCnt++;
                 }
             }
             // te-buru tyekkuhasyori  ...取得できた時以外には取得済み入りしない
-            if ((24 <= naNagatumare) && (0 == aga))
+            if ((24 <= intSavedCnt) && (0 == intQueuedCnt))
             {
                 OkDayList.Add(strDay, @"1");
                 aJPSCalc.FileOutputListString2(strHddPath + strDownloadOkListFileName, OkDayList);
             }
-            return aga;
+            return intQueuedCnt;
         }//get1DayListTyphoon
 
         /// <summary>
@@ -524,18 +524,18 @@ namespace JapanSoraImgDownloader
             if (null == ImgDownloadTopObj.OneJpgDLobj.downloadClient)
             {
                 //個別にダウンロードするスポーナーは必要か？たぶんいらない。列挙の条件外れで解決
-                foreach (KeyValuePair<string, string> joSo in aDayImgDic)
+                foreach (KeyValuePair<string, string> oneImg in aDayImgDic)
                 {
-                    if (ImgDownloadTopObj.OneJpgDLobj.getImg(joSo.Key, joSo.Value, strNgImgList))
+                    if (ImgDownloadTopObj.OneJpgDLobj.getImg(oneImg.Key, oneImg.Value, strNgImgList))
                     {
                         JapanDownloaderObj.textBox1.Text
-                        = JCalc.GetJSTTimeNow().ToString(JCalc.st_DateTimeFormat) + "取得Img=" + joSo.Key + "\r\n" + JapanDownloaderObj.textBox1.Text;
+                        = JCalc.GetJSTTimeNow().ToString(JCalc.st_DateTimeFormat) + "取得Img=" + oneImg.Key + "\r\n" + JapanDownloaderObj.textBox1.Text;
                     }
                     // Only one entry is taken per tick, and it is removed whether or not it
                     // downloaded. The loop exits at once, so removing from the dictionary does not
                     // break the enumeration.
-                    aDayImgPathList.Add(joSo.Value);
-                    aDayImgDic.Remove(joSo.Key);
+                    aDayImgPathList.Add(oneImg.Value);
+                    aDayImgDic.Remove(oneImg.Key);
                     break;//基本的に1件しか取らない
                 }
                 return aDayImgDic.Count;
