@@ -108,10 +108,10 @@ namespace JapanSoraImgDownloader
         public static string GetOldDayStringFromToday7bai(int intBaisu)
         {
             // 今日がどんな日か
-            DateTime strNowDay = JCalc.GetJSTTimeNow();
-            strNowDay = strNowDay.AddDays(-7 * intBaisu);
+            DateTime dtNowDay = JCalc.GetJSTTimeNow();
+            dtNowDay = dtNowDay.AddDays(-7 * intBaisu);
 
-            return strNowDay.ToShortDateString();
+            return dtNowDay.ToShortDateString();
         }
 
         /// <summary>
@@ -361,24 +361,24 @@ namespace JapanSoraImgDownloader
         /// </summary>
         public static void getImgPlace(int gw, int gh, int mw, int mh, out int w1, out int h1, out int w2, out int h2)
         {
-            double gAspect = (double)gw / (double)gh;
+            double gAspect = (double)gw / gh;
 
-            if ((double)mw / (double)mh < gAspect)
+            if ((double)mw / mh < gAspect)
             {
-                int fW = gh * mw / gw;
+                int fH = gh * mw / gw;
 
                 w1 = 0;
-                h1 = (mh - fW) / 2;
+                h1 = (mh - fH) / 2;
                 w2 = mw;
-                h2 = fW;
+                h2 = fH;
             }
             else
             {
-                int fH = gw * mh / gh;
+                int fW = gw * mh / gh;
 
-                w1 = (mw - fH) / 2;
+                w1 = (mw - fW) / 2;
                 h1 = 0;
-                w2 = fH;
+                w2 = fW;
                 h2 = mh;
             }
         }
@@ -412,8 +412,7 @@ namespace JapanSoraImgDownloader
         /// <returns>ディレクトリ名</returns>
         public static string GetDate2FolderString(DateTime aDay)
         {
-            string a = aDay.ToShortDateString().Replace("/", "\\");
-            return a;
+            return aDay.ToShortDateString().Replace("/", "\\");
         }
 
         /// <returns></returns>日本標準時（現地の時刻

@@ -33,11 +33,11 @@ namespace JapanSoraImgDownloader
             bool boolVerOK = false;
 
             // （２）ヘッドレスブラウザを起動してverCHKに接続する
-            NonDispBrowser myHedressBrowser = new NonDispBrowser();
-            myHedressBrowser.NavigateAndWait(JPS_Static.VerChkURL);
+            NonDispBrowser myHeadlessBrowser = new NonDispBrowser();
+            myHeadlessBrowser.NavigateAndWait(JPS_Static.VerChkURL);
 
             // 接続したページを取得する
-            HtmlDocument myDoc = myHedressBrowser.Document;
+            HtmlDocument myDoc = myHeadlessBrowser.Document;
             if (myDoc == null)
             {
                 return;

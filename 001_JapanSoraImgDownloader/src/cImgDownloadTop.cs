@@ -21,7 +21,7 @@ namespace JapanSoraImgDownloader
         private bool boolNewImgLock;
         private cImgDlABlock ImgObjKochi_HDFE;
         private cImgDlABlock ImgObjNewKochi_HDFE;
-        private bool boolEndOfKouchi_HDFE;
+        private bool boolEndOfKochi_HDFE;
         private cImgDlABlock ImgObjTyphoon_2048;
         private cImgDlABlock ImgObjNewTyphoon_2048;
         private bool boolEndOfTyphoon_2048;
@@ -81,12 +81,12 @@ namespace JapanSoraImgDownloader
                 }
                 if (intDownloadImgBlock == (int)JPS_Static.emumImgBlock.HDFE)
                 {
-                        if (false == boolEndOfKouchi_HDFE)
+                        if (false == boolEndOfKochi_HDFE)
                         {
                             ImgObjKochi_HDFE.timer1_OneProc(JapanDownloaderObj, this, out boolCompleat);
                             if (boolCompleat)
                             {
-                                boolEndOfKouchi_HDFE = true;
+                                boolEndOfKochi_HDFE = true;
                                 //ひも付けを切ってガベージコレクションしてもらう
                                 ImgObjKochi_HDFE = null;
                                 JapanDownloaderObj.textBox1.Text 
@@ -109,7 +109,7 @@ namespace JapanSoraImgDownloader
                     intDownloadImgBlock++;
                     if (intDownloadImgBlock >= (int)JPS_Static.emumImgBlock.emumEnd)
                     {
-                        intDownloadImgBlock = boolEndOfKouchi_HDFE ? (int)JPS_Static.emumImgBlock.Typhoon2048 : (int)JPS_Static.emumImgBlock.HDFE;
+                        intDownloadImgBlock = boolEndOfKochi_HDFE ? (int)JPS_Static.emumImgBlock.Typhoon2048 : (int)JPS_Static.emumImgBlock.HDFE;
                     }
                 }
                 else
@@ -139,8 +139,8 @@ namespace JapanSoraImgDownloader
                 // Before the mark it adds 31, so the count wraps back into the previous hour. A
                 // new run starts only once more time than that has passed since the last read, and
                 // more than one minute in every case.
-                int imintDiff = (JPS_Static.Maiji29 <= dtNow.Minute) ? dtNow.Minute - JPS_Static.Maiji29 : dtNow.Minute + 31;
-                if ((imintDiff < time_span.TotalMinutes) && (time_span.TotalMinutes > 1))
+                int intMinuteDiff = (JPS_Static.Maiji29 <= dtNow.Minute) ? dtNow.Minute - JPS_Static.Maiji29 : dtNow.Minute + 31;
+                if ((intMinuteDiff < time_span.TotalMinutes) && (time_span.TotalMinutes > 1))
                 {
                     boolRunedProc = true;
                 }
