@@ -11,20 +11,20 @@ namespace JapanSoraScreenSaver
         /// Registered message id for "TaskbarButtonCreated". Every process that registers the same
         /// name gets the same id, so WndProc can match the message the shell sends.
         /// </summary>
-        private int wmTaskbarButtunCreated;
+        private int wmTaskbarButtonCreated;
 
         public ConfigForm() 
         {
             InitializeComponent();
 
-            wmTaskbarButtunCreated = Win32API.RegisterWindowMessage("TaskbarButtonCreated");
+            wmTaskbarButtonCreated = Win32API.RegisterWindowMessage("TaskbarButtonCreated");
         }
 
         protected override void WndProc(ref Message m)
         {
             // Once the taskbar button exists, the window icon is hidden. The message is still
             // passed to base.WndProc.
-            if (m.Msg == wmTaskbarButtunCreated) 
+            if (m.Msg == wmTaskbarButtonCreated) 
             {
                 this.ShowIcon = false;
             }

@@ -79,9 +79,9 @@ namespace JapanSoraScreenSaver {
 					// pass.
 					Regex reg = new Regex(@"(?<s>\d+)", RegexOptions.Compiled);
 					if(reg.Match(tmp).Success) {
-						Int32 Tmp;
-						if(Int32.TryParse(reg.Match(tmp).Result("${s}"), out Tmp)) {
-							HWND = new IntPtr(Tmp);
+						Int32 intHwnd;
+						if(Int32.TryParse(reg.Match(tmp).Result("${s}"), out intHwnd)) {
+							HWND = new IntPtr(intHwnd);
 							break;
 						} else {
 							// A number that does not fit in Int32 ends the program without showing

@@ -22,11 +22,11 @@ namespace JapanSoraScreenSaver
 
         public SaverWindowType windowType;
         /// <summary>
-        /// One slot per non-primary monitor, filled in order by SaverForm_Shown. intServerSubFormNo
+        /// One slot per non-primary monitor, filled in order by SaverForm_Shown. intSaverSubFormNo
         /// counts the used slots.
         /// </summary>
         private SaverForm[] arSaverSubForm = new SaverForm[10];
-        private int intServerSubFormNo = 0;
+        private int intSaverSubFormNo = 0;
         /// <summary>
         /// Set only on additional windows, so Draw can read the primary's image source and size
         /// mode.
@@ -50,14 +50,14 @@ namespace JapanSoraScreenSaver
         {
             Font myFont = Control.DefaultFont;
             Brush myBrush = Brushes.Black;
-            Point myDrawPoint = new Point(0, 0);
+            Point myScreenSize = new Point(0, 0);
             public OneDisplayProc() { }
 
             public void Create(int screenWidth, int screenHeight, Brush fontColor)
             {
                 // The screen size is kept here and passed to getImgPlace as the target area.
-                myDrawPoint.X = screenWidth;
-                myDrawPoint.Y = screenHeight;                
+                myScreenSize.X = screenWidth;
+                myScreenSize.Y = screenHeight;                
             }
 
             /// <summary>
@@ -108,27 +108,27 @@ namespace JapanSoraScreenSaver
                 if (SaverWindowType.PreviewWindow == SaverFormObj.windowType)
                 {
                     //  プレビュー時の指定は、方法が異なります（0,0で左上の優先、旧ScrDateTimeP互換）
-                    JCalc.getImgPlace(img.Width, img.Height, myDrawPoint.X, myDrawPoint.Y, out x, out y, out w, out h);
+                    JCalc.getImgPlace(img.Width, img.Height, myScreenSize.X, myScreenSize.Y, out x, out y, out w, out h);
                 }
                 else
                 {
-                    bool boolWork;
+                    bool boolBigMonitor;
 
                     // 実行での発生の場合は、SVとSS2ndを考慮が必要
                     if (SaverFormObj.windowType == SaverWindowType.SaverAdditionalWindow)
                     {
                         // サブウインドウの場合は、メインの設定使用
-                        boolWork = SaverFormObj.mainSaverForm.boolBigMonitor;
+                        boolBigMonitor = SaverFormObj.mainSaverForm.boolBigMonitor;
                     }
                     else
                     {
                         // メインウインドウはこのインスタンスから取得
-                        boolWork = SaverFormObj.boolBigMonitor;
+                        boolBigMonitor = SaverFormObj.boolBigMonitor;
                     }
 
                     // The image is drawn at native pixel size; anything beyond the screen is
                     // clipped.
-                    if (boolWork)
+                    if (boolBigMonitor)
                     {
                         // 大画面時
                         x = 0;
@@ -138,7 +138,7 @@ namespace JapanSoraScreenSaver
                     }
                     else
                     {
-                        JCalc.getImgPlace(img.Width, img.Height, myDrawPoint.X, myDrawPoint.Y, out x, out y, out w, out h);
+                        JCalc.getImgPlace(img.Width, img.Height, myScreenSize.X, myScreenSize.Y, out x, out y, out w, out h);
                         
                     }
                 }
@@ -291,8 +291,8 @@ namespace JapanSoraScreenSaver
         {
             // フォームが表示された後に実行される処理を記述します。
 
-            int intForeGroundWnd;
-            int intMyFormWnd;
+            int intForeGroundThread;
+            int intMyFormThread;
 
             if (this.windowType == SaverWindowType.SaverPrimaryWindow)
             {
@@ -302,23 +302,23 @@ namespace JapanSoraScreenSaver
                     {
                         // mainSaverForm is assigned after Show. Draw on an additional window
                         // dereferences it.
-                        this.arSaverSubForm[intServerSubFormNo] = new SaverForm(sc);
-                        this.arSaverSubForm[intServerSubFormNo].Show();
-                        this.arSaverSubForm[intServerSubFormNo].mainSaverForm = this;
-                        this.intServerSubFormNo++;
+                        this.arSaverSubForm[intSaverSubFormNo] = new SaverForm(sc);
+                        this.arSaverSubForm[intSaverSubFormNo].Show();
+                        this.arSaverSubForm[intSaverSubFormNo].mainSaverForm = this;
+                        this.intSaverSubFormNo++;
                     }
                 }
 
 
                 // These are thread ids. Attaching this thread's input to the foreground thread
                 // lets Activate take the foreground. They are detached again right after.
-                intForeGroundWnd = Win32API.GetWindowThreadProcessId(Win32API.GetForegroundWindow(), IntPtr.Zero);
-                intMyFormWnd = Win32API.GetWindowThreadProcessId(this.Handle, IntPtr.Zero);
-                if (intForeGroundWnd != intMyFormWnd)
+                intForeGroundThread = Win32API.GetWindowThreadProcessId(Win32API.GetForegroundWindow(), IntPtr.Zero);
+                intMyFormThread = Win32API.GetWindowThreadProcessId(this.Handle, IntPtr.Zero);
+                if (intForeGroundThread != intMyFormThread)
                 {
-                    Win32API.AttachThreadInput(intMyFormWnd, intForeGroundWnd, true);
+                    Win32API.AttachThreadInput(intMyFormThread, intForeGroundThread, true);
                     Activate();
-                    Win32API.AttachThreadInput(intMyFormWnd, intForeGroundWnd, false);
+                    Win32API.AttachThreadInput(intMyFormThread, intForeGroundThread, false);
                 }
             }
 
@@ -338,9 +338,9 @@ namespace JapanSoraScreenSaver
             }
 
             // スクリーンセーバーが非アクティブになったら終了させます。
-            int winId1 = Win32API.GetWindowThreadProcessId(Win32API.GetForegroundWindow(), IntPtr.Zero);
-            int winId2 = Win32API.GetWindowThreadProcessId(this.Handle, IntPtr.Zero);
-            if (winId1 == winId2)
+            int intForeGroundThread = Win32API.GetWindowThreadProcessId(Win32API.GetForegroundWindow(), IntPtr.Zero);
+            int intMyFormThread = Win32API.GetWindowThreadProcessId(this.Handle, IntPtr.Zero);
+            if (intForeGroundThread == intMyFormThread)
             {
                 // フォーカスが行っただけなので、Activate して正解に
                 Activate();
@@ -481,7 +481,7 @@ namespace JapanSoraScreenSaver
             if (this.windowType == SaverWindowType.SaverPrimaryWindow)
             {
                 // メインフォームが呼び出す再描画処理
-                for(int cnt=0;cnt<this.intServerSubFormNo;cnt++)
+                for(int cnt=0;cnt<this.intSaverSubFormNo;cnt++)
                 {
                     // Sub forms are invalidated right after the primary draws, so they pick up the
                     // path it just used.
@@ -501,7 +501,7 @@ namespace JapanSoraScreenSaver
         /// <remarks></remarks>
         private void timerImgPreRead_Tick(object sender, System.EventArgs e)
         {
-        } // ～tiemrImgPreRead_Tick ()
+        } // ～timerImgPreRead_Tick ()
 
 
         private void SaverForm_FormClosing(object sender, FormClosingEventArgs e)

@@ -81,9 +81,9 @@ namespace JapanSoraScreenSaver
                                 // string compare against the bounds selects the files in the date
                                 // range. Files from the extra month are kept in the list but
                                 // marked "0".
-                                int a = strDateStart.CompareTo(strRelativePath);
-                                int b = strDateEnd.CompareTo(strRelativePath);
-                                if (a <= 0 && 0 <= b)
+                                int intCmpStart = strDateStart.CompareTo(strRelativePath);
+                                int intCmpEnd = strDateEnd.CompareTo(strRelativePath);
+                                if (intCmpStart <= 0 && 0 <= intCmpEnd)
                                     ImgFileList.Add(strRelativePath, "1");
                                 else
                                     ImgFileList.Add(strRelativePath, "0");
