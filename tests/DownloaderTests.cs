@@ -46,7 +46,7 @@ namespace JapanSora.Tests
             }
         }
 
-        // D1, D2: the window opens, the path is recorded, and the refusal read from the version page is shown.
+        // The window opens, the path is recorded, and the refusal read from the version page is shown.
         [Fact]
         public void Start_RecordsThePath_AndShowsTheVersionRefusal()
         {
@@ -88,7 +88,7 @@ namespace JapanSora.Tests
             }
         }
 
-        // D2: the stand-in's page refuses with its own links; no answer refuses with the defaults.
+        // The stand-in's page refuses with its own links; no answer refuses with the defaults.
         [Fact]
         public void CheckVer_Refuses_WithThePagesLinks_OrTheDefaultsWithoutAnswer()
         {
@@ -103,7 +103,7 @@ namespace JapanSora.Tests
             Assert.Equal(JPS_Static.strDownloadURL, strDownload);
         }
 
-        // D3, D4: every day back to the first day, the two archives taking turns, HDFE's past days through their
+        // Every day back to the first day, the two archives taking turns, HDFE's past days through their
         // listing pages; only a day whose pictures were all saved is finished and skipped, another is listed again.
         [Fact]
         public void ArchiveDownload_FetchesEveryDay_DropsSmallPictures_AndSkipsFinishedDays()
@@ -150,7 +150,7 @@ namespace JapanSora.Tests
             });
         }
 
-        // D4: a listing page that cannot load is taken as the server's access limit.
+        // A listing page that cannot load is taken as the server's access limit.
         [Fact]
         public void KochiListingWithoutAnswer_LogsTheAccessLimit_AndStopsTheTimer()
         {
@@ -167,7 +167,7 @@ namespace JapanSora.Tests
             frm.timer1.Stop();
         }
 
-        // D4: today's Kochi picture that fails goes to the NG list once it is over two hours old.
+        // Today's Kochi picture that fails goes to the NG list once it is over two hours old.
         [Fact]
         public void FailedKochiPictureOfToday_IsListedNg_AndThenSkipped()
         {
@@ -193,7 +193,7 @@ namespace JapanSora.Tests
             Assert.False(File.Exists(strPath));
         }
 
-        // D5: from minute 29 the last days are checked again, Typhoon first, then HDFE.
+        // From minute 29 the last days are checked again, Typhoon first, then HDFE.
         [Fact]
         public void NewestPictures_SetUpFirst_ThenTyphoon_ThenHdfe_ToTheEnd()
         {
@@ -218,7 +218,7 @@ namespace JapanSora.Tests
             });
         }
 
-        // D6: the heartbeat keeps the screensaver from starting a second downloader.
+        // The heartbeat keeps the screensaver from starting a second downloader.
         [Fact]
         public void Heartbeat_CountsAsRunningForOneMinute()
         {

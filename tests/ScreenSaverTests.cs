@@ -55,7 +55,7 @@ namespace JapanSora.Tests
             return strExe;
         }
 
-        // S1, S5: /t records the run, starts the downloader, and paints a picture in a 600x400 window.
+        // /t records the run, starts the downloader, and paints a picture in a 600x400 window.
         [Fact]
         public void TestMode_RecordsTheRun_StartsTheDownloader_AndPaintsAPicture()
         {
@@ -86,7 +86,7 @@ namespace JapanSora.Tests
             Assert.Equal("", JCalc.getRegJapanSora(strRun));
         }
 
-        // S1: with no downloader run before, a message box; once it is answered the program ends.
+        // With no downloader run before, a message box; once it is answered the program ends.
         [Fact]
         public void Start_BeforeTheDownloaderEverRan_ShowsAMessage_AndEnds()
         {
@@ -123,7 +123,7 @@ namespace JapanSora.Tests
             Assert.Empty(TestEnv.ProcessesOf(strExe));
         }
 
-        // S5: the rotation shows the recent large pictures set by set, Typhoon2048 first.
+        // The rotation shows the recent large pictures set by set, Typhoon2048 first.
         [Fact]
         public void Rotation_ShowsTheRecentLargePictures_SetBySet()
         {
@@ -150,7 +150,7 @@ namespace JapanSora.Tests
             frm.Dispose();
         }
 
-        // S5: a picture that cannot be read (broken, or gone since the list was made) is skipped, and the next one shows.
+        // A picture that cannot be read (broken, or gone since the list was made) is skipped, and the next one shows.
         [Fact]
         public void Draw_SkipsAPictureThatCannotBeRead()
         {
@@ -169,7 +169,7 @@ namespace JapanSora.Tests
             frm.Dispose();
         }
 
-        // S2: /c, -c and /c:hwnd open the colour dialog; OK stores, Cancel does not.
+        // /c, -c and /c:hwnd open the colour dialog; OK stores, Cancel does not.
         [Fact]
         public void ConfigDialog_OkStoresTheColour_CancelStoresNothing()
         {
@@ -204,7 +204,7 @@ namespace JapanSora.Tests
             Assert.False(boolInTaskbar);
         }
 
-        // S3: /s, no switch or an unknown one: a full-screen window per screen, showing a picture; closing clears the run flag.
+        // /s, no switch or an unknown one: a full-screen window per screen, showing a picture; closing clears the run flag.
         [Fact]
         public void SaverMode_CoversEachScreen_AndClosingClearsTheRunFlag()
         {
@@ -236,7 +236,7 @@ namespace JapanSora.Tests
             public void MoveTo(int x, int y) { OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, x, y, 0)); }
         }
 
-        // S3: a key, a click or a mouse move over 3 px closes the saver; a smaller move does not.
+        // A key, a click or a mouse move over 3 px closes the saver; a smaller move does not.
         [Fact]
         public void SaverWindow_ClosesOnKeyClickAndMovesOverThreePixels()
         {
@@ -262,7 +262,7 @@ namespace JapanSora.Tests
             Assert.False(boolClosedBySmallMove);
         }
 
-        // S4: /p <hwnd> and /p:<hwnd> run the preview inside the given window.
+        // /p <hwnd> and /p:<hwnd> run the preview inside the given window.
         [Fact]
         public void Preview_RunsInsideTheGivenWindow()
         {
