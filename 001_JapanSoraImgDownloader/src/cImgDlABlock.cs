@@ -52,15 +52,13 @@ namespace JapanSoraImgDownloader
                 JPS_Static.GetImgBlockString(aImgBlock), aFromDay, aTo_Day,
                        JapanDownloaderObj.textBox1.Text,
                        JCalc.GetJSTTimeNow().ToString(JCalc.st_DateTimeFormat));
-            int iTmp;
             switch (myImgBlock)
             {
                 case JPS_Static.emumImgBlock.HDFE:
                     strNetURL = JPS_Static.URL_Kochi_HDFE;
                     strHddPath = RootDir + @"\" + JPS_Static.Path_Kochi_HDFE + @"\";
                     // The start day is never earlier than the block's first archive day.
-                    iTmp = JPS_Static.FirstDay_Kochi_HDFE.CompareTo(aFromDay);
-                    if (0 < iTmp)
+                    if (0 < JPS_Static.FirstDay_Kochi_HDFE.CompareTo(aFromDay))
                     {
                         strFromDay = JPS_Static.FirstDay_Kochi_HDFE;
                     }
@@ -72,8 +70,7 @@ namespace JapanSoraImgDownloader
                 case JPS_Static.emumImgBlock.Typhoon2048:
                     strNetURL = JPS_Static.URL_Typhoon_2048;
                     strHddPath = RootDir + @"\" + JPS_Static.Path_Typhoon_2048 + @"\";
-                    iTmp = JPS_Static.FirstDay_Typhoon_2048.CompareTo(aFromDay);
-                    if (0 < iTmp)
+                    if (0 < JPS_Static.FirstDay_Typhoon_2048.CompareTo(aFromDay))
                     {
                         strFromDay = JPS_Static.FirstDay_Typhoon_2048;
                     }
